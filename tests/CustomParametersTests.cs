@@ -1,0 +1,38 @@
+using System.Collections;
+using System.Configuration.Install;
+using Xunit;
+
+namespace CustomActionLib.Tests
+{
+  public class CustomParametersTests
+  {
+    static CustomParameters FromContext(string name, string value)
+    {
+      InstallContext context = new InstallContext();
+      context.Parameters[name] = value;
+      return new CustomParameters(context);
+    }
+
+    [Fact]
+    public void SavingTwiceIntoOneDictionaryUpdatesInPlace()
+    {
+      IDictionary state = new Hashtable();
+
+      CustomParameters.SaveCustomParametersInStateSaverDictionary(state, FromContext("SMSign", "True"));
+      CustomParameters.SaveCustomParametersInStateSaverDictionary(state, FromContext("SMSign", "False"));
+
+      Assert.Equal(24, state.Count);
+      Assert.Equal("False", state["SMSign"]);
+    }
+
+    [Fact]
+    public void MissingNamesAndIndicesPastTheLastKeyReadEmpty()
+    {
+      CustomParameters restored = new CustomParameters(new Hashtable { { "LMonly", "True" } });
+
+      Assert.Equal("True", restored[CustomParameters.Keys.LMonly]);
+      Assert.Equal("", restored[CustomParameters.Keys.SMEncrypt]);
+      Assert.Equal("", restored[CustomParameters.Keys.PlaceSubjectFlagsAtStart + 1]);
+    }
+  }
+}
