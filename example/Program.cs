@@ -1,7 +1,6 @@
 // Stands in for the Windows Installer: it hands the custom action the setup's /Name=Value pairs
 // and runs it as the installer engine does. It does not create the add-in key; the add-in's own
 // setup does that.
-using System;
 using System.Collections;
 using System.Configuration.Install;
 using System.Reflection;
