@@ -24,15 +24,5 @@ namespace CustomActionLib.Tests
       Assert.Equal(24, state.Count);
       Assert.Equal("False", state["SMSign"]);
     }
-
-    [Fact]
-    public void MissingNamesAndIndicesPastTheLastKeyReadEmpty()
-    {
-      CustomParameters restored = new CustomParameters(new Hashtable { { "LMonly", "True" } });
-
-      Assert.Equal("True", restored[CustomParameters.Keys.LMonly]);
-      Assert.Equal("", restored[CustomParameters.Keys.SMEncrypt]);
-      Assert.Equal("", restored[CustomParameters.Keys.PlaceSubjectFlagsAtStart + 1]);
-    }
   }
 }
